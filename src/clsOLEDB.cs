@@ -39,19 +39,14 @@ namespace CommonDP
         {
             try
             {
-                if (mDbConnection != null && mDbCommand != null)
+                // DbConnection creates the shared connection on first use and opens it when
+                // closed, so a transaction can begin before any command has run.
+                DbConnection();
+                mDbTransaction = mDbConnection.BeginTransaction();
+                // Only the current command, if any, gets the transaction here; each later call
+                // builds a new command and picks the transaction up again from mDbTransaction.
+                if (mDbCommand != null)
                 {
-                    if (mDbConnection.State != System.Data.ConnectionState.Open)
-                    {
-                        DbConnection();
-                    }
-
-                    // BeginTransaction does nothing unless a command already exists, so at least
-                    // one query or update must have run since start-up before a transaction can
-                    // begin.
-                    mDbTransaction = mDbConnection.BeginTransaction();
-                    // Only the current command gets the transaction here; each later call builds a
-                    // new command and picks the transaction up again from mDbTransaction.
                     mDbCommand.Transaction = mDbTransaction;
                 }
             }
@@ -349,9 +344,7 @@ namespace CommonDP
                 mDbCommand = new OdbcCommand();
                 mDbCommand.Connection = mDbConnection;
                 mDbCommand.CommandType = CommandType.StoredProcedure;
-                // The doubled braces are literal here, since this is plain concatenation and not a
-                // format string.
-                mDbCommand.CommandText = "{{CALL " + sProgramName + "}}";
+                mDbCommand.CommandText = "{CALL " + sProgramName + "}";
                 // No timeout override is set, so the command's default timeout applies, unlike the
                 // other calls.
                 mDbCommand.ExecuteNonQuery();
@@ -442,10 +435,7 @@ namespace CommonDP
                 mDbCommand.Parameters.Clear();
                 mDbCommand.Connection = mDbConnection;
                 mDbCommand.CommandType = CommandType.StoredProcedure;
-                mDbCommand.CommandText = "{{CALL " + sProgramName + "}}";
-                // The program runs once here and again when Fill executes the same command, so it
-                // runs twice per call.
-                mDbCommand.ExecuteNonQuery();
+                mDbCommand.CommandText = "{CALL " + sProgramName + "}";
                 OdbcDataAdapter oDataAdapter = new OdbcDataAdapter(mDbCommand);
                 DataTable dtResult = new DataTable();
                 oDataAdapter.Fill(dtResult);

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Odbc;
+using System.Reflection;
 using Xunit;
 
 // The connection, command and transaction are static and shared, so no two tests run at once.
@@ -115,6 +116,35 @@ namespace CommonDP.Tests
             clsOLEDB.ExecuteNonQuery("DELETE FROM LIB1.T");
             clsOLEDB.RollBack();
             Assert.Equal(4, RowCount());
+        }
+
+        [Fact]
+        public void DbExcuteNonCL_RunsTheProgram()
+        {
+            clsOLEDB.DbExcuteNonCL("LIB1.PADD");
+
+            Assert.Equal(4, RowCount());
+        }
+
+        [Fact]
+        public void DbExcuteCL_ReturnsTheProgramsRows_AndRunsItOnce()
+        {
+            DataTable dtResult = clsOLEDB.DbExcuteCL("LIB1.PADD");
+
+            Assert.Equal(9, dtResult.Rows[0][0]);
+            Assert.Equal(4, RowCount());
+        }
+
+        [Fact]
+        public void BeginTransaction_BeforeAnyCommand_RollsBack()
+        {
+            // A null command stands for start-up, before any call has run.
+            typeof(clsOLEDB).GetField("mDbCommand", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+            clsOLEDB.BeginTransaction();
+            clsOLEDB.ExecuteNonQuery("INSERT INTO LIB1.T VALUES (4, 'D')");
+            clsOLEDB.RollBack();
+            Assert.Equal(3, RowCount());
         }
     }
 }
