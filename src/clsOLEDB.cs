@@ -60,7 +60,7 @@ namespace CommonDP
         {
             try
             {
-                if (mDbConnection != null && mDbCommand != null && mDbTransaction != null)
+                if (mDbConnection != null && mDbTransaction != null)
                 {
                     // mDbTransaction is not cleared after commit, so later commands still get this
                     // finished transaction attached until BeginTransaction replaces it.
@@ -80,7 +80,7 @@ namespace CommonDP
         {
             try
             {
-                if (mDbConnection != null && mDbCommand != null && mDbTransaction != null)
+                if (mDbConnection != null && mDbTransaction != null)
                 {
                     // Any failure during rollback or close is swallowed, so callers cannot tell
                     // whether the rollback took effect.

@@ -136,15 +136,27 @@ namespace CommonDP.Tests
         }
 
         [Fact]
-        public void BeginTransaction_BeforeAnyCommand_RollsBack()
+        public void Transaction_BeforeAnyCommand_BeginsAndEnds()
         {
             // A null command stands for start-up, before any call has run.
-            typeof(clsOLEDB).GetField("mDbCommand", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-
+            FieldInfo oCommand = typeof(clsOLEDB).GetField("mDbCommand", BindingFlags.NonPublic | BindingFlags.Static);
+            oCommand.SetValue(null, null);
             clsOLEDB.BeginTransaction();
             clsOLEDB.ExecuteNonQuery("INSERT INTO LIB1.T VALUES (4, 'D')");
             clsOLEDB.RollBack();
             Assert.Equal(3, RowCount());
+
+            // Commit or RollBack straight after BeginTransaction ends it; a transaction left open
+            // would take the next insert with it when the connection closes.
+            foreach (Action oEnd in new Action[] { clsOLEDB.Commit, clsOLEDB.RollBack })
+            {
+                oCommand.SetValue(null, null);
+                clsOLEDB.BeginTransaction();
+                oEnd();
+                clsOLEDB.ExecuteNonQuery("INSERT INTO LIB1.T VALUES (4, 'D')");
+                clsOLEDB.Connection.Close();
+            }
+            Assert.Equal(5, RowCount());
         }
     }
 }
