@@ -133,6 +133,13 @@ namespace CommonDP
                     dbInstance = new clsOLEDB();
                 }
 
+                // A connection left open without default libraries is reopened with them, unless
+                // a transaction is still pending on it.
+                if (mDbConnection.State == System.Data.ConnectionState.Open && !msConnectionString.Contains(";DefaultLibraries=") && (mDbTransaction == null || mDbTransaction.Connection == null))
+                {
+                    mDbConnection.Close();
+                }
+
                 if (mDbConnection.State == System.Data.ConnectionState.Closed)
                 {
                     Common.clsConst oConnInfo = new Loadifno().GetConnStrwithLIB();
@@ -333,9 +340,6 @@ namespace CommonDP
             }
         }
 
-        /// <summary>
-        /// The open transaction is not attached to this command.
-        /// </summary>
         public static void DbExcuteNonCL(string sProgramName)
         {
             try
@@ -345,6 +349,10 @@ namespace CommonDP
                 mDbCommand.Connection = mDbConnection;
                 mDbCommand.CommandType = CommandType.StoredProcedure;
                 mDbCommand.CommandText = "{CALL " + sProgramName + "}";
+                if (mDbTransaction != null)
+                {
+                    mDbCommand.Transaction = mDbTransaction;
+                }
                 // No timeout override is set, so the command's default timeout applies, unlike the
                 // other calls.
                 mDbCommand.ExecuteNonQuery();
@@ -357,7 +365,7 @@ namespace CommonDP
 
         /// <summary>
         /// Opens through DbConnectionwithLIB; if the shared connection is already open without
-        /// libraries, it is used unchanged.
+        /// libraries while a transaction is pending, it is used unchanged.
         /// </summary>
         public static int ExecuteNonQueryLIB(string sSql, ArrayList arr)
         {
@@ -436,6 +444,10 @@ namespace CommonDP
                 mDbCommand.Connection = mDbConnection;
                 mDbCommand.CommandType = CommandType.StoredProcedure;
                 mDbCommand.CommandText = "{CALL " + sProgramName + "}";
+                if (mDbTransaction != null)
+                {
+                    mDbCommand.Transaction = mDbTransaction;
+                }
                 OdbcDataAdapter oDataAdapter = new OdbcDataAdapter(mDbCommand);
                 DataTable dtResult = new DataTable();
                 oDataAdapter.Fill(dtResult);

@@ -102,6 +102,12 @@ namespace CommonDP.Tests
             Assert.Equal(1, clsOLEDB.ExecuteNonQueryLIB("INSERT INTO LIB1.T VALUES (?, ?)", Params(4, "D")));
             Assert.Equal("D", clsOLEDB.DbExcuteLIB("SELECT NAME FROM LIB1.T WHERE ID = ?", Params(4)).Rows[0][0]);
             Assert.Contains("DefaultLibraries=LIB1", clsOLEDB.Connection.ConnectionString);
+
+            // A connection left open by DbExcute, without libraries, is reopened with them.
+            clsOLEDB.Connection.Close();
+            clsOLEDB.DbExcute("SELECT 1");
+            clsOLEDB.DbExcuteLIB("SELECT 1", new ArrayList());
+            Assert.Contains("DefaultLibraries=LIB1", clsOLEDB.Connection.ConnectionString);
         }
 
         [Fact]
@@ -124,6 +130,11 @@ namespace CommonDP.Tests
             clsOLEDB.DbExcuteNonCL("LIB1.PADD");
 
             Assert.Equal(4, RowCount());
+
+            clsOLEDB.BeginTransaction();
+            clsOLEDB.DbExcuteNonCL("LIB1.PADD");
+            clsOLEDB.RollBack();
+            Assert.Equal(4, RowCount());
         }
 
         [Fact]
@@ -132,6 +143,11 @@ namespace CommonDP.Tests
             DataTable dtResult = clsOLEDB.DbExcuteCL("LIB1.PADD");
 
             Assert.Equal(9, dtResult.Rows[0][0]);
+            Assert.Equal(4, RowCount());
+
+            clsOLEDB.BeginTransaction();
+            clsOLEDB.DbExcuteCL("LIB1.PADD");
+            clsOLEDB.RollBack();
             Assert.Equal(4, RowCount());
         }
 
