@@ -210,7 +210,6 @@ namespace CommonDP
         {
             try
             {
-                int result = -1;
                 DbConnection();
                 mDbCommand = new OdbcCommand();
                 mDbCommand.Connection = mDbConnection;
@@ -230,9 +229,7 @@ namespace CommonDP
                 }
 
                 // Returns the row count reported by the driver.
-                result = mDbCommand.ExecuteNonQuery();
-
-                return result;
+                return mDbCommand.ExecuteNonQuery();
             }
             catch (Exception)
             {
@@ -246,7 +243,6 @@ namespace CommonDP
         {
             try
             {
-                int result = -1;
                 DbConnection();
                 mDbCommand = new OdbcCommand();
                 mDbCommand.Connection = mDbConnection;
@@ -259,9 +255,7 @@ namespace CommonDP
                     mDbCommand.Transaction = mDbTransaction;
                 }
 
-                result = mDbCommand.ExecuteNonQuery();
-
-                return result;
+                return mDbCommand.ExecuteNonQuery();
             }
             catch (Exception)
             {
@@ -371,7 +365,6 @@ namespace CommonDP
         {
             try
             {
-                int result = -1;
                 DbConnectionwithLIB();
                 mDbCommand = new OdbcCommand();
                 mDbCommand.Connection = mDbConnection;
@@ -390,9 +383,7 @@ namespace CommonDP
                     mDbCommand.Parameters.Add(param);
                 }
 
-                result = mDbCommand.ExecuteNonQuery();
-
-                return result;
+                return mDbCommand.ExecuteNonQuery();
             }
             catch (Exception)
             {
